@@ -54,7 +54,7 @@ namespace GiftBox.Core.CompareDate {
             // The method returns true when the item should be removed.
             bool bIsNotNeedRemove = true;
             if (_hasError) {
-                return !bIsNotNeedRemove;
+                return bIsNotNeedRemove;
             }
 
             try {

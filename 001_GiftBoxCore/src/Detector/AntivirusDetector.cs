@@ -171,7 +171,8 @@ namespace GiftBox.Core.Detector {
         /// CallerLineNumber fills in the caller's source line, which is appended to the log text.
         /// </summary>
         private void Log(string module, string message, [CallerLineNumber] int lineNumber = 0) {
-            GiftBoxLog.Write("(" + module + "), " + message + ": " + lineNumber.ToString());
+            if (enablelog)
+                GiftBoxLog.Write("(" + module + "), " + message + ": " + lineNumber.ToString());
         }
     }
 }

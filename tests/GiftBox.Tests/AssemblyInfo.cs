@@ -1,0 +1,2 @@
+// GiftBoxLog and the singletons keep static state, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
