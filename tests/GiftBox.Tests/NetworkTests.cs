@@ -23,8 +23,9 @@ namespace GiftBox.Tests
         [Fact]
         public void IsConnectedAgreesWithTheInterfaces()
         {
-            Assert.Equal(MachineHasLink(), NetworkUtils.IsConnected);
-            Assert.Equal(MachineHasLink(), NetworkUtils.IsConnectedAsync.Result);
+            bool expected = MachineHasLink();
+            Assert.Equal(expected, NetworkUtils.IsConnected);
+            Assert.Equal(expected, NetworkUtils.IsConnectedAsync.Result);
         }
     }
 }
