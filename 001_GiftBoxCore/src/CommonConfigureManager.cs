@@ -254,7 +254,10 @@ namespace GiftBox.Core
 
 		internal void Reload()
 		{
-			this.Init();
+			lock (_configureLock)
+			{
+				this.Init();
+			}
 		}
 		#endregion internal
 
@@ -314,15 +317,16 @@ namespace GiftBox.Core
 				string biosGuid = string.Empty;
 				try
 				{
-					ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_BIOS");
-					foreach (ManagementObject queryObj in searcher.Get())
+					using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_BIOS"))
 					{
-						foreach (PropertyData item in queryObj.Properties)
+						foreach (ManagementObject queryObj in searcher.Get())
 						{
-							biosGuid = item.Value.ToString();
+							foreach (PropertyData item in queryObj.Properties)
+							{
+								biosGuid = item.Value.ToString();
+							}
 						}
 					}
-					searcher.Dispose();
 				}
 				catch (Exception) { }
 
@@ -332,7 +336,7 @@ namespace GiftBox.Core
 				{
 					Array.Copy(uuid, aesAlg.IV, 16);
 				}
-				else
+				else if (uuid.Length > 0)
 				{
 					for (int i = 0; i < 16; i++)
 					{
@@ -376,15 +380,16 @@ namespace GiftBox.Core
 				string biosGuid = string.Empty;
 				try
 				{
-					ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_BIOS");
-					foreach (ManagementObject queryObj in searcher.Get())
+					using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT SerialNumber FROM Win32_BIOS"))
 					{
-						foreach (PropertyData item in queryObj.Properties)
+						foreach (ManagementObject queryObj in searcher.Get())
 						{
-							biosGuid = item.Value.ToString();
+							foreach (PropertyData item in queryObj.Properties)
+							{
+								biosGuid = item.Value.ToString();
+							}
 						}
 					}
-					searcher.Dispose();
 				}
 				catch (Exception) { }
 
@@ -393,7 +398,7 @@ namespace GiftBox.Core
 				{
 					Array.Copy(uuid, aesAlg.IV, 16);
 				}
-				else
+				else if (uuid.Length > 0)
 				{
 					for (int i = 0; i < 16; i++)
 					{

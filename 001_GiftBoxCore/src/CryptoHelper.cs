@@ -93,9 +93,10 @@ namespace GiftBox.Core
             hash_source.Add((byte)((source.Length + key_data.Length) % 256));
             hash_source.AddRange(source);
 
-            var sha = new SHA512Cng();
-
-            return sha.ComputeHash(hash_source.ToArray());
+            using (var sha = new SHA512Cng())
+            {
+                return sha.ComputeHash(hash_source.ToArray());
+            }
         }
     }
 }

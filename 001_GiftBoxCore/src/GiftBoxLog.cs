@@ -23,9 +23,15 @@ namespace GiftBox.Core
 				if (buf.Length > 10*1024)
 					return;
 				var handle = GCHandle.Alloc(buf, GCHandleType.Pinned);
-				IntPtr rpc_buf = handle.AddrOfPinnedObject();
-				TraceOutput(buf.Length, rpc_buf);
-				handle.Free();
+				try
+				{
+					IntPtr rpc_buf = handle.AddrOfPinnedObject();
+					TraceOutput(buf.Length, rpc_buf);
+				}
+				finally
+				{
+					handle.Free();
+				}
 			}
 			catch
 			{
@@ -40,9 +46,15 @@ namespace GiftBox.Core
 				if (buf.Length > 10*1024)
 					return;
 				var handle = GCHandle.Alloc(buf, GCHandleType.Pinned);
-				IntPtr rpc_buf = handle.AddrOfPinnedObject();
-				TraceOutputCritical(buf.Length, rpc_buf);
-				handle.Free();
+				try
+				{
+					IntPtr rpc_buf = handle.AddrOfPinnedObject();
+					TraceOutputCritical(buf.Length, rpc_buf);
+				}
+				finally
+				{
+					handle.Free();
+				}
 			}
 			catch
 			{
@@ -105,7 +117,7 @@ namespace GiftBox.Core
 					{
 						if (file_output_mode)
 						{
-							File.AppendAllText(filepath, logContext, Encoding.ASCII);
+							File.AppendAllText(filepath, logContext, Encoding.UTF8);
 						}
 
 						if (level == 1)

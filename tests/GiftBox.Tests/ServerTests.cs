@@ -1,9 +1,13 @@
 namespace GiftBox.Tests
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Configuration;
+    using System.Diagnostics;
     using System.Globalization;
     using System.IO;
+    using System.Threading;
+    using System.Threading.Tasks;
     using Xunit;
 
     using GiftBox.Core;
@@ -52,6 +56,44 @@ namespace GiftBox.Tests
             using (Start(noRange))
             {
                 Assert.Equal(RegionInfo.CurrentRegion.TwoLetterISORegionName, IP2LanguageHelper.Instance.GetLanguage("TW").Result);
+            }
+        }
+
+        [Fact]
+        public void TwoLookupsOnOneThreadBothFinishWithoutStalling()
+        {
+            using (Start(Path.Combine(StubFolder, "ranges.txt")))
+            {
+                string[] codes = null;
+                var watch = Stopwatch.StartNew();
+                new SingleThreadContext().Run(async () => codes = await Task.WhenAll(
+                    IP2LanguageHelper.Instance.GetLanguage("TW"), IP2LanguageHelper.Instance.GetLanguage("TW")));
+
+                Assert.Equal(new[] { "TW", "TW" }, codes);
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(20), watch.Elapsed.ToString());
+            }
+        }
+
+        // Runs every continuation on the one thread that calls Run, as a window's message loop does.
+        class SingleThreadContext : SynchronizationContext
+        {
+            readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                queue.Add(() => d(state));
+            }
+
+            public void Run(Func<Task> start)
+            {
+                var previous = Current;
+                SetSynchronizationContext(this);
+                start().ContinueWith(t => queue.CompleteAdding(), TaskScheduler.Default);
+                foreach (var action in queue.GetConsumingEnumerable())
+                {
+                    action();
+                }
+                SetSynchronizationContext(previous);
             }
         }
     }

@@ -2,6 +2,7 @@ namespace GiftBox.Tests
 {
     using System;
     using System.IO;
+    using System.Threading.Tasks;
     using System.Xml.Linq;
     using Xunit;
 
@@ -50,6 +51,18 @@ namespace GiftBox.Tests
 
             settings.DeleteConfig(section);
             Assert.Empty(Restarted().GetConfig(section));
+        }
+
+        [Fact]
+        public void SettingsWrittenFromTwoThreadsAreAllKept()
+        {
+            string section = "Test" + Guid.NewGuid().ToString("N");
+            var settings = CommonConfigureManager.Instance;
+            Parallel.For(0, 40, i => settings.SetConfig(section, "K" + i, i.ToString()));
+
+            Assert.Equal(40, Restarted().GetConfig(section).Count);
+
+            settings.DeleteConfig(section);
         }
     }
 }

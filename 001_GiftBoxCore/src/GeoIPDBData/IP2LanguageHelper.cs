@@ -47,6 +47,7 @@ namespace GiftBox.Core.GeoIPDBData {
             string lang = String.Empty;
             var url = Constants.GetAPI_WebAPIQueryLanguageCode3();
             var timeout = 50000;
+            var acquired = false;
             try {
                 var cur = _langCodeRequestSemaphore.CurrentCount;
                 GiftBoxCore.LogCriticalStatic(classname, string.Format("semaphore_count={0}", cur));
@@ -54,11 +55,11 @@ namespace GiftBox.Core.GeoIPDBData {
                 // to 50 s and then reuses the cached code rather than sending a second request.
                 if (cur <= 0) {
                     GiftBoxCore.LogCriticalStatic(classname, "Merge getting language code request!");
-                    _langCodeRequestSemaphore.Wait(timeout);
+                    acquired = await _langCodeRequestSemaphore.WaitAsync(timeout);
                     lang = this._langCodeCache;
                 } else {
                     GiftBoxCore.LogCriticalStatic(classname, "Try to get language code!");
-                    _langCodeRequestSemaphore.Wait(timeout);
+                    acquired = await _langCodeRequestSemaphore.WaitAsync(timeout);
                     // The authorization header is set on the shared client for each call, so every
                     // request made later through this client carries the same Basic credentials.
                     var _httpclient = (this.public_httpclient_with_authorization != null) ? this.public_httpclient_with_authorization : new HttpClient();
@@ -77,8 +78,11 @@ namespace GiftBox.Core.GeoIPDBData {
             } catch (Exception ex) {
                 GiftBoxCore.LogCriticalStatic(classname, ex.Message);
             } finally {
-                // Release runs on every path, including the waiting path and the exception path.
-                _langCodeRequestSemaphore.Release();
+                // Release runs on every path that acquired the semaphore, including the waiting path
+                // and the exception path.
+                if (acquired) {
+                    _langCodeRequestSemaphore.Release();
+                }
             }
             return lang;
         }
@@ -87,16 +91,17 @@ namespace GiftBox.Core.GeoIPDBData {
             String lang = String.Empty;
             var url = ServerRouter4AppDeals.GetAPI_WebAPIQueryLanguageCode3(region);
             var timeout = 50000;
+            var acquired = false;
             try {
                 var cur = _langCodeRequestSemaphore.CurrentCount;
                 GiftBoxCore.LogCriticalStatic(classname, string.Format("semaphore_count={0}", cur));
                 if (cur <= 0) {
                     GiftBoxCore.LogCriticalStatic(classname, "Merge getting language code request!");
-                    _langCodeRequestSemaphore.Wait(timeout);
+                    acquired = await _langCodeRequestSemaphore.WaitAsync(timeout);
                     lang = this._langCodeCache;
                 } else {
                     GiftBoxCore.LogCriticalStatic(classname, "Try to get language code!");
-                    _langCodeRequestSemaphore.Wait(timeout);
+                    acquired = await _langCodeRequestSemaphore.WaitAsync(timeout);
                     var _httpclient = (this.public_httpclient_with_authorization != null) ? this.public_httpclient_with_authorization : new HttpClient();
                     _httpclient.DefaultRequestHeaders.Authorization =
                         new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
@@ -116,7 +121,9 @@ namespace GiftBox.Core.GeoIPDBData {
             } catch (Exception ex) {
                 GiftBoxCore.LogCriticalStatic(classname, ex.Message);
             } finally {
-                _langCodeRequestSemaphore.Release();
+                if (acquired) {
+                    _langCodeRequestSemaphore.Release();
+                }
             }
             return lang;
         }
