@@ -1,5 +1,3 @@
-using System;
-
 namespace GiftBox.Core.CompareDate {
     using System;
 
@@ -43,7 +41,7 @@ namespace GiftBox.Core.CompareDate {
             bool parseResult;
             try {
                 parseResult = DateTime.TryParse(source, out parserDateTime);
-            } catch (Exception exec) {
+            } catch (Exception) {
                 parserDateTime = DateTime.MaxValue;
                 parseResult = false;
             }
@@ -52,27 +50,27 @@ namespace GiftBox.Core.CompareDate {
 
         private bool DifferenceDate() {
             // The method returns true when the item should be removed.
-            bool bIsNotNeedRemove = true;
+            bool bIsNeedRemove = true;
             if (_hasError) {
-                return bIsNotNeedRemove;
+                return bIsNeedRemove;
             }
 
             try {
                 // Both ends are inclusive. An offer that runs from today to today is kept, because
                 // both spans are zero days.
-                var meNow = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
-                var beginToNow = meNow - _effectiveDate;
-                var nowToEnd = _expireDate - meNow;
+                var today = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                var beginToNow = today - _effectiveDate;
+                var nowToEnd = _expireDate - today;
 
                 if ((beginToNow.TotalDays >= 0.0f) && (nowToEnd.TotalDays >= 0.0f)) {
-                    bIsNotNeedRemove = false;
+                    bIsNeedRemove = false;
                 }
-            } catch (Exception exec) {
+            } catch (Exception) {
                 // On an exception the item is kept, which is the opposite of the parse-error case.
-                bIsNotNeedRemove = false;
+                bIsNeedRemove = false;
             }
 
-            return bIsNotNeedRemove;
+            return bIsNeedRemove;
         }
     }
 }
