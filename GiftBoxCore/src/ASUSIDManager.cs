@@ -61,12 +61,8 @@ namespace GiftBox.Core
 				}
 
 			}
-			catch (Exception ex1)
+			catch (Exception)
 			{
-#pragma warning disable CS0219
-				String info = null;
-				info = ex1.Message;
-#pragma warning restore CS0219
 			}
 
 			return rt;

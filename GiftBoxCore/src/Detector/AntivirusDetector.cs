@@ -87,7 +87,6 @@ namespace GiftBox.Core.Detector {
                 // productState is rendered as six hex digits, read as three bytes. For example,
                 // 0x061100 becomes "061100", giving product state "11" and signature status "00".
                 string result = info.state.ToString("X").PadLeft(6, '0');
-                var origin = result.Substring(0, 2) + " " + result.Substring(2, 2) + " " + result.Substring(4, 2);
 
                 string wscproductstate = result.Substring(2, 2);
                 string signaturestatus = result.Substring(4, 2);
