@@ -62,12 +62,12 @@ namespace GiftBox.Core.GeoIPDBData {
                     acquired = await _langCodeRequestSemaphore.WaitAsync(timeout);
                     // The authorization header is set on the shared client for each call, so every
                     // request made later through this client carries the same Basic credentials.
-                    var _httpclient = (this.public_httpclient_with_authorization != null) ? this.public_httpclient_with_authorization : new HttpClient();
-                    _httpclient.DefaultRequestHeaders.Authorization =
+                    var httpclient = (this.public_httpclient_with_authorization != null) ? this.public_httpclient_with_authorization : new HttpClient();
+                    httpclient.DefaultRequestHeaders.Authorization =
                         new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
-                            Convert.ToBase64String(System.Text.ASCIIEncoding.UTF8.GetBytes(Constants.GetAPI_WebBaCode())));
+                            Convert.ToBase64String(Encoding.UTF8.GetBytes(Constants.GetAPI_WebBaCode())));
 
-                    var response_dat = await _httpclient.GetStringAsync(url);
+                    var response_dat = await httpclient.GetStringAsync(url);
 
                     GiftBoxCore.LogCriticalStatic(classname, "response = " + response_dat);
                     // This method reads language_code from a plain JSON reply, while the V2 method
@@ -102,12 +102,12 @@ namespace GiftBox.Core.GeoIPDBData {
                 } else {
                     GiftBoxCore.LogCriticalStatic(classname, "Try to get language code!");
                     acquired = await _langCodeRequestSemaphore.WaitAsync(timeout);
-                    var _httpclient = (this.public_httpclient_with_authorization != null) ? this.public_httpclient_with_authorization : new HttpClient();
-                    _httpclient.DefaultRequestHeaders.Authorization =
+                    var httpclient = (this.public_httpclient_with_authorization != null) ? this.public_httpclient_with_authorization : new HttpClient();
+                    httpclient.DefaultRequestHeaders.Authorization =
                         new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
-                            Convert.ToBase64String(System.Text.ASCIIEncoding.UTF8.GetBytes(Constants.GetAPI_WebBaCode())));
+                            Convert.ToBase64String(Encoding.UTF8.GetBytes(Constants.GetAPI_WebBaCode())));
 
-                    var response_dat = await _httpclient.GetStringAsync(url);
+                    var response_dat = await httpclient.GetStringAsync(url);
 
                     GiftBoxCore.LogCriticalStatic(classname, "response = " + response_dat);
                     // The reply body is Base64 text, which is decoded to UTF-8 JSON before it is
